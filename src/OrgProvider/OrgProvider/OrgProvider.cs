@@ -78,7 +78,7 @@ namespace OUProviders.DemoProvider
 			using(SqlCommand cm = NewTextCommand(cn))
             {
                 cm.CommandText =
-                        "SELECT * FROM System_Department WHERE FatherDepartmentID=@DepartmentID";
+                        "SELECT * FROM System_Department WHERE id=@DepartmentID";
                 cm.Parameters.Add("@DepartmentID", SqlDbType.Int).Value = fid;
 				using(SqlDataReader dr = cm.ExecuteReader())
 				{
@@ -1244,7 +1244,7 @@ namespace OUProviders.DemoProvider
 
             using (SqlConnection cn = CreateConnection())
             {
-                return GetRole(sid);
+                return GetRole(id.ToString());
             }
 		}
 
@@ -1256,14 +1256,14 @@ namespace OUProviders.DemoProvider
         {
             BPMObjectNameCollection cols = new BPMObjectNameCollection();
 
-            string fnumber = MyOU.GetFNumberFromOUFullName(memberfullname);
+            string fname = MyMember.GetFNameFromMemberFullName(memberfullname);
             using (SqlCommand cm = NewTextCommand())
             {
                 try
                 {
                     cm.CommandText =
-                        "select RoleID from System_RoleUser where UserID=@UserID";
-                    cm.Parameters.Add("@UserID", SqlDbType.BigInt).Value = fnumber;
+                        "select r.RoleID from System_RoleUser r inner join System_Users u on r.UserID=u.UserID where u.Account=@Account COLLATE Chinese_PRC_CS_AS";
+                    cm.Parameters.Add("@Account", SqlDbType.NVarChar).Value = fname;
                     using (SqlDataReader dr = cm.ExecuteReader())
                     {
                         while (dr.Read())
