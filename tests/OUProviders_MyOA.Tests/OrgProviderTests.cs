@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Linq;
 using BPM.Server.OAL;
-using OUProviders.DemoProvider;
 using Xunit;
 
 namespace OUProviders_MyOA.Tests
@@ -37,7 +36,7 @@ namespace OUProviders_MyOA.Tests
             User bob;
             Assert.True(_provider.Authenticate("bob", "", out bob));
             Assert.Equal("Bob Li", bob.DisplayName);
-            Assert.Equal("男", ((MyUser)bob).ExtAttributes["SexName"]);
+            Assert.Equal("男", bob.ExtAttributes["SexName"]);
             Assert.Equal("分公司经理", bob.ExtAttributes["BusinessName"]);
             Assert.Same(bob, _provider.TryGetUser("bob"));
             Assert.False(_provider.Authenticate("BOB", "", out bob));
