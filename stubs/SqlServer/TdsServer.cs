@@ -18,7 +18,7 @@ namespace SqlServerStandIn
     {
         /// Chinese_PRC_CI_AS: LCID 0x0804, code page 936
         private static readonly byte[] Collation = { 0x04, 0x08, 0xD0, 0x00, 0x00 };
-        private static Encoding _ansi;
+        private static readonly Encoding Ansi = CodePagesEncodingProvider.Instance.GetEncoding(936);
 
         private SqliteConnection _db;
         private TcpListener _listener;
@@ -33,8 +33,6 @@ namespace SqlServerStandIn
         /// 先执行各个.sql文件，再在127.0.0.1:port上监听
         public TdsServer(int port, params string[] sqlFiles)
         {
-            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-            _ansi = Encoding.GetEncoding(936);
             _db = new SqliteConnection("Data Source=:memory:");
             _db.Open();
             Query("PRAGMA case_sensitive_like = ON", new Dictionary<string, object>());
@@ -266,7 +264,7 @@ namespace SqlServerStandIn
             ushort size = r.ReadUInt16();
             if (size == 0xFFFF)
                 return null;
-            return (type == 0xE7 ? Encoding.Unicode : _ansi).GetString(r.ReadBytes(size));
+            return (type == 0xE7 ? Encoding.Unicode : Ansi).GetString(r.ReadBytes(size));
         }
 
         #endregion
@@ -274,13 +272,13 @@ namespace SqlServerStandIn
         #region T-SQL
 
         private static readonly Regex TSql = new Regex(
-            @"'(?:[^']|'')*'|\bwith\s*\(\s*nolock\s*\)|\bcollate\s+\w+|\bisnull\s*\(|\btop\s+(\d+)|\+", RegexOptions.IgnoreCase);
+            @"'(?:[^']|'')*'|\bwith\s*\(\s*nolock\s*\)|\bcollate\s+\w+|\bisnull\s*\(|\btop\s+(\d+)|(?<='\s*)\+|\+(?=\s*')", RegexOptions.IgnoreCase);
 
         private static readonly Regex DeclareIfExec = new Regex(
             @"^\s*declare\s+(@\w+)\s+[\w()]+\s+select\s+\1\s*=\s*(.+?)\s+if\s+(.+?)\s+begin\s+exec\s*\((.+)\)\s*end\s*$",
             RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
-        /// 改写为SQLite的语法：去掉WITH (nolock)与COLLATE，ISNULL为IFNULL，top n为limit n，字符串的+为||
+        /// 改写为SQLite的语法：去掉WITH (nolock)与COLLATE，ISNULL为IFNULL，top n为limit n，字符串常量旁的+为||
         internal static string Translate(string sql)
         {
             string limit = "";
@@ -289,7 +287,7 @@ namespace SqlServerStandIn
                 if (m.Value.StartsWith("'"))
                     return m.Value;
                 if (m.Value == "+")
-                    return NextToLiteral(sql, m.Index) ? "||" : "+";
+                    return "||";
                 if (m.Value.StartsWith("isnull", StringComparison.OrdinalIgnoreCase))
                     return "IFNULL(";
                 if (m.Groups[1].Success)
@@ -297,14 +295,6 @@ namespace SqlServerStandIn
                 return "";
             });
             return translated.TrimEnd().TrimEnd(';') + limit;
-        }
-
-        /// +的一侧是字符串常量
-        private static bool NextToLiteral(string sql, int index)
-        {
-            string before = sql.Substring(0, index).TrimEnd();
-            string after = sql.Substring(index + 1).TrimStart();
-            return before.EndsWith("'") || after.StartsWith("'");
         }
 
         /// declare @a … select @a = … from … if … begin exec (…) end：给变量赋值，拼出语句并执行
