@@ -107,7 +107,7 @@ namespace OUProviders_MyOA.Tests
         {
             Assert.Equal(new[] { "ObtelixOU://2-主管" }, _provider.GetOURoles(EastBranch).Select(r => r.FullName));
             Assert.Equal("出纳", _provider.GetRole("ObtelixOU://4-出纳").Name);
-            Assert.Equal("出纳", _provider.TryGetRoleFromSID("OU-4").Name);
+            Assert.Equal("ObtelixOU://4-出纳", _provider.TryGetRoleFromSID("OU-4").FullName);
             Assert.Equal(new[] { Carol }, Names(_provider.GetRoleMembers("ObtelixOU://4-出纳")));
             Assert.Equal(new[] { "ObtelixOU://2-主管" }, _provider.GetAllRoles(EastBranch, "主管").Select(r => r.FullName));
             Assert.Equal(new[] { "1", "3" }, _provider.GetMemberRoleSIDs(Alice));

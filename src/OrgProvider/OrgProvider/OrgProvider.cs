@@ -571,7 +571,7 @@ namespace OUProviders.DemoProvider
                         if (dr.Read())
                         {
                             ro.Name = dr["RoleName"].ToString();
-                            ro.FullName= rolefullname;
+                            ro.FullName= string.Format("{0}://{1}-{2}", MyNameSpace, fnumber, ro.Name);
                         }
                     }
 				}
@@ -1242,10 +1242,7 @@ namespace OUProviders.DemoProvider
             if (!sid.StartsWith("OU-")) return null;
             int id = int.Parse(sid.Substring(3));
 
-            using (SqlConnection cn = CreateConnection())
-            {
-                return GetRole(id.ToString());
-            }
+            return GetRole(id.ToString());
 		}
 
 
