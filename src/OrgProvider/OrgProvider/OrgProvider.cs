@@ -195,7 +195,7 @@ namespace OUProviders.DemoProvider
                         mt = new MyUser(dr);
                         lock (_lock)
                         {
-                            if (!userListCache.ContainsKey(account))
+                            if (!userListCache.ContainsKey(mt.Account))
                             {
                                 userListCache.Add(mt.Account, mt);
                             }
