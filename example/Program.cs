@@ -75,7 +75,7 @@ namespace OUProviders.DemoProvider.Example
                 return column.ColumnName;
             if (o is IDictionary attributes)
                 return "{" + string.Join(", ", attributes.Keys.Cast<object>().Select(k => k + "=" + Text(attributes[k]))) + "}";
-            return string.Join(", ", o.GetType().GetProperties().Select(p => p.Name + "=" + Text(p.GetValue(o))));
+            return string.Join(", ", o.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0).Select(p => p.Name + "=" + Text(p.GetValue(o))));
         }
     }
 }
