@@ -9,7 +9,7 @@ namespace OUProviders.DemoProvider
         public MyMember(SqlDataReader reader)
         {
             DBReader r = new DBReader(reader);
-            FullName = string.Format("{0}://{1}-{2}/{3}", "ObtelixOU", r.ReadString("DepartmentID"), r.ReadString("AncestorName"), r.ReadString("Account"));
+            FullName = string.Format("{0}://{1}-{2}/{3}", OrgProvider.MyNameSpace, r.ReadString("DepartmentID"), r.ReadString("AncestorName"), r.ReadString("Account"));
 
             LoadDateTime = DateTime.Now;
             UserAccount = r.ReadString("Account");

@@ -12,7 +12,7 @@ namespace OUProviders.DemoProvider
             BPM.DBReader r = new DBReader(reader);
             RSID = "OU-" + reader["id"].ToString();
             SID = "OU-" + reader["id"].ToString();
-            FullName = string.Format("{0}://{1}-{2}", "ObtelixOU", r.ReadString("DepartmentID"), r.ReadString("DepartmentName"));
+            FullName = string.Format("{0}://{1}-{2}", OrgProvider.MyNameSpace, r.ReadString("DepartmentID"), r.ReadString("DepartmentName"));
             Name = r.ReadString("DepartmentName");
             _fnumber = reader["DepartmentID"].ToString();
 
@@ -68,10 +68,10 @@ namespace OUProviders.DemoProvider
 
        internal static string GetFNumberFromOUFullName(string oufullName)
        {
-           if (oufullName.StartsWith("ObtelixOU"))
+           if (oufullName.StartsWith(OrgProvider.MyNameSpace))
            {
                int start = oufullName.IndexOf('-');
-               int startindex = ("ObtelixOU" + "://").Length;
+               int startindex = (OrgProvider.MyNameSpace + "://").Length;
 
                return oufullName.Substring(startindex, start - startindex);
            }

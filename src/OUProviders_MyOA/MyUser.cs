@@ -8,7 +8,7 @@ namespace OUProviders.DemoProvider
     {
         public MyUser(SqlDataReader reader)
         {
-            _nameSpace = "ObtelixOU";
+            _nameSpace = OrgProvider.MyNameSpace;
             DBReader r = new DBReader(reader);
             SID = "USER-" + reader["ID"];
             Account = r.ReadString("Account");
