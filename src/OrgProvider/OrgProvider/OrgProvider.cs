@@ -39,7 +39,7 @@ namespace OUProviders.DemoProvider
 
 		private SqlCommand NewTextCommand()
 		{
-			return NewTextCommand((SqlConnection)null);
+			return NewTextCommand(null);
 		}
 
 		private MyOU TryGetOU(SqlConnection cn, string fnumber)
@@ -99,8 +99,7 @@ namespace OUProviders.DemoProvider
 			{
 				ExeConfigurationFileMap fm = new ExeConfigurationFileMap();
 				fm.ExeConfigFilename = Path.Combine(Path.GetDirectoryName(typeof(OrgProvider).Assembly.Location), "DemoProvider.config");
-				System.Configuration.Configuration cfg = ConfigurationManager.OpenMappedExeConfiguration(fm, ConfigurationUserLevel.None);
-				return cfg;
+				return ConfigurationManager.OpenMappedExeConfiguration(fm, ConfigurationUserLevel.None);
 			}
 		}
 		/// 主配置节
@@ -174,8 +173,7 @@ namespace OUProviders.DemoProvider
 		public User TryGetUser(string account)
 		{
             //先从缓存中取数据
-            MyUser mt =null;
-            mt = GetUserFromCache(account);
+            MyUser mt = GetUserFromCache(account);
             if (mt != null)
             {
                 return mt;
@@ -331,9 +329,7 @@ namespace OUProviders.DemoProvider
 		{
 			RoleCollection cols = new RoleCollection();
             string fnumber = MyOU.GetFNumberFromOUFullName(oufullname);
-		    string where = "";
-
-            where = " Where ISNULL(DepartmentID,'')  = @fnumber";
+		    string where = " Where ISNULL(DepartmentID,'')  = @fnumber";
             
             using (SqlCommand cm = NewTextCommand())
 			{
@@ -385,7 +381,7 @@ namespace OUProviders.DemoProvider
 
                             if (item.Count == 1)
                             {
-                                return (Member)item[0];
+                                return item[0];
                             }
 
                             throw new Exception(string.Format("{0}部门成员不存在！", memberfullname));
@@ -525,7 +521,7 @@ namespace OUProviders.DemoProvider
 							DirectXS d = new DirectXS();
 							d.UserAccount = dr["Account"].ToString();
                             d.UserFullName = dr["UserName"].ToString();
-                            d.MemberFullName =string.Format("{0}://{1}-{2}/{3}", MyNameSpace, dr["DepartmentID"].ToString(), dr["DepartmentName"].ToString(), dr["Account"].ToString()); ;
+                            d.MemberFullName =string.Format("{0}://{1}-{2}/{3}", MyNameSpace, dr["DepartmentID"].ToString(), dr["DepartmentName"].ToString(), dr["Account"].ToString());
                             d.FGYWEnabled = true;
 							cols.Add(d);
 						}
@@ -767,7 +763,7 @@ namespace OUProviders.DemoProvider
                     for (int i = arr.Length - 1; i >= 0; i--)
                     {
 
-                        string tid = arr[i].ToString();
+                        string tid = arr[i];
                         if (!string.IsNullOrEmpty(tid) && (tid != "0"))
                         {
                             MyOU td = TryGetOU(cn, tid);
@@ -803,8 +799,7 @@ namespace OUProviders.DemoProvider
             if (!string.IsNullOrEmpty(account))
             {
                 //先从缓存取数据
-                MyMember muser = null;
-                muser = GetMemberFromCache(account);
+                MyMember muser = GetMemberFromCache(account);
 
 
                 if (muser != null)
@@ -994,10 +989,9 @@ namespace OUProviders.DemoProvider
 		/// 请求的角色名称
 		private Role GetSuperRolesByOU(string oufullname, string rolename)
 		{ 
-			Role r = new Role();
             string fnumber = MyOU.GetFNumberFromOUFullName(oufullname);
 
-			r = GetRoleByOuIdAndRoleName(fnumber, rolename);
+			Role r = GetRoleByOuIdAndRoleName(fnumber, rolename);
             if (r == null || r.FullName == null)
             {
                 using (SqlCommand cm = NewTextCommand())
@@ -1019,7 +1013,7 @@ namespace OUProviders.DemoProvider
                         for (int i = arr.Length - 1; i >= 0; i--)
                         {
 
-                            string tid = arr[i].ToString();
+                            string tid = arr[i];
                             if (!string.IsNullOrEmpty(tid) && (tid != "0"))
                             {
                                 r = GetRoleByOuIdAndRoleName(tid, rolename);
@@ -1061,9 +1055,7 @@ namespace OUProviders.DemoProvider
 		private Role GetRoleByOuIdAndRoleName(string departmentID, string rolename)
 		{ 
 			Role ri = new Role();
-			string where = "";
-
-            where = " Where ISNULL(DepartmentID,'')  = @departmentID and RoleName = @rolename";
+			string where = " Where ISNULL(DepartmentID,'')  = @departmentID and RoleName = @rolename";
 			using (SqlCommand cm = NewTextCommand())
 			{
 				try
@@ -1107,16 +1099,14 @@ namespace OUProviders.DemoProvider
                 string fnumber = MyOU.GetFNumberFromOUFullName(memberfullname);
 
 				
-                Role r = new Role();
-				r = GetRolesByAccount(fname, fnumber, rolename);
+				Role r = GetRolesByAccount(fname, fnumber, rolename);
                 if (r != null && r.FullName != null)
                 {
                     rs.Add(r);
                     break;
                 }
 
-                SupervisorCollection sps = new SupervisorCollection();
-                sps = GetSupervisors(memberfullname);
+                SupervisorCollection sps = GetSupervisors(memberfullname);
                 if (sps.Count == 0)
                 {
                     break;
@@ -1313,8 +1303,7 @@ namespace OUProviders.DemoProvider
 						orgType = Enums.EOrgType.集团中心;
 						break;
 				}
-				OU o = GetParentOUByOrgType(fnumber, orgType);
-				return o;
+				return GetParentOUByOrgType(fnumber, orgType);
 			}
 			else
 			{
