@@ -70,10 +70,10 @@ namespace OUProviders.DemoProvider
        {
            if (oufullName.StartsWith(OrgProvider.MyNameSpace))
            {
-               int start = oufullName.IndexOf('-');
+               int end = oufullName.IndexOf('-');
                int startindex = (OrgProvider.MyNameSpace + "://").Length;
 
-               return oufullName.Substring(startindex, start - startindex);
+               return oufullName.Substring(startindex, end - startindex);
            }
            return oufullName;
 

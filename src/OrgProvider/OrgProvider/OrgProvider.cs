@@ -560,8 +560,8 @@ namespace OUProviders.DemoProvider
 				try
 				{
                     cm.CommandText =
-                        "SELECT RoleName FROM System_Roles WHERE RoleID=@RoldID";
-                    cm.Parameters.Add("@RoldID", SqlDbType.Int).Value = fnumber;
+                        "SELECT RoleName FROM System_Roles WHERE RoleID=@RoleID";
+                    cm.Parameters.Add("@RoleID", SqlDbType.Int).Value = fnumber;
                     using (SqlDataReader dr = cm.ExecuteReader())
                     {
                         if (dr.Read())
@@ -747,18 +747,18 @@ namespace OUProviders.DemoProvider
 		/// 获取到的上级单位。
 		private OU GetParentOUByOrgType(string departmentID, Enums.EOrgType eOrgType)
 		{
-			MyOU tt = null;
-			MyOU dd = null;
+			MyOU parentOU = null;
+			MyOU dept = null;
 			using (SqlConnection cn = CreateConnection())
 			{
-              dd = TryGetOU(cn, departmentID);
-                if (dd.OrgType == ((int)eOrgType))
+              dept = TryGetOU(cn, departmentID);
+                if (dept.OrgType == ((int)eOrgType))
                 {
-                    tt = dd;
+                    parentOU = dept;
                 }
 				else
 				{
-                    string AncestorID = dd.AncestorID;
+                    string AncestorID = dept.AncestorID;
 					string[] arr=AncestorID.Split('|');
                     for (int i = arr.Length - 1; i >= 0; i--)
                     {
@@ -766,11 +766,11 @@ namespace OUProviders.DemoProvider
                         string tid = arr[i];
                         if (!string.IsNullOrEmpty(tid) && (tid != "0"))
                         {
-                            MyOU td = TryGetOU(cn, tid);
+                            MyOU ancestor = TryGetOU(cn, tid);
 
-                            if (td.OrgType == ((int)eOrgType))
+                            if (ancestor.OrgType == ((int)eOrgType))
                             {
-                                tt = td;
+                                parentOU = ancestor;
                                 break;
                             }
                         }
@@ -778,11 +778,11 @@ namespace OUProviders.DemoProvider
 				}
 
 			}
-			if (tt == null)
+			if (parentOU == null)
 			{
-				tt = dd;
+				parentOU = dept;
 			}
-			return tt;
+			return parentOU;
 		}
 
 
